@@ -71,10 +71,7 @@ static void simulate(const Process *p, double Kr, double Ti, double Td, double k
     double x[4] = { 0, 0, 0, 0 }, k1[4], k2[4], k3[4], k4[4], xs[4];
     double ymax = 0, last_out = 0;
 
-    r->settled = 0;
     r->n = 0;
-    r->tt = p->horizon;
-    r->sigma = 0;
     r->t = r->y = NULL;
     long steps = h > 0 ? (long)(p->horizon / h) : 0;
     int kept = keep_until > 0 ? (int)fmin(keep_until / h + 2, steps + 1) : 0;
@@ -84,7 +81,8 @@ static void simulate(const Process *p, double Kr, double Ti, double Td, double k
         r->t[0] = r->y[0] = 0;
         r->n = 1;
     }
-    for (long k = 1; k <= steps; k++) {
+    long k;
+    for (k = 1; k <= steps; k++) {
         derivative(q, x, k1);
         for (int i = 0; i < 4; i++) xs[i] = x[i] + h / 2 * k1[i];
         derivative(q, xs, k2);
@@ -95,7 +93,7 @@ static void simulate(const Process *p, double Kr, double Ti, double Td, double k
         for (int i = 0; i < 4; i++) x[i] += h / 6 * (k1[i] + 2 * k2[i] + 2 * k3[i] + k4[i]);
         double y = num[0] * x[0] + num[1] * x[1] + num[2] * x[2];
         if (!(fabs(y) < 1e6))
-            return; /* unstable */
+            break; /* unstable */
         if (y > ymax)
             ymax = y;
         if (!(fabs(y - 1) <= BAND))
@@ -107,7 +105,7 @@ static void simulate(const Process *p, double Kr, double Ti, double Td, double k
         }
     }
     r->sigma = ymax > 1 ? ymax - 1 : 0;
-    r->settled = last_out < steps * h;
+    r->settled = k > steps && last_out < steps * h;
     r->tt = r->settled ? last_out + h : p->horizon;
 }
 
