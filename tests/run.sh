@@ -12,7 +12,7 @@ jar=$(mktemp)
 trap 'kill -- -$server 2>/dev/null; rm -f "$jar" "$log"' EXIT
 passed=0 failed=0
 
-get() { curl -s -b "$jar" -c "$jar" -H "Accept-Language: ${2:-en-US}" "$base/$1"; }
+get() { curl -s -b "$jar" -c "$jar" -H "Accept-Language: ${2-en-US}" "$base/$1"; }
 # Posts to URL $1 the hidden fields (view state, slider1, ...) of page $2, and the fields in $4...
 post() {
     local url=$1 page=$2 lang=$3 args=() name
@@ -82,16 +82,28 @@ shown=$(get "$drawing" | opens contents)
 check "display keeps the Kessler gains and their overshoot" \
     '[ "$(param Kr "$shown") $(param Ti "$shown") $(param Td "$shown")" = "2.5 10 5" ] && within "$(param suprareglaj "$shown")" 4.1 4.5'
 
-reply=$(get "DrawingForm.aspx?a=abc&b=5&c=1&Kp=2&MAXGEN=0&NoChromIn=true&CTt=7&minKr=0.1&minTi=1&minTd=1&maxKr=20&maxTi=20&maxTd=20&inKr=2.5&inTi=10&inTd=5")
-alert="<SCRIPT>alert('A value is not a valid number. The previous values are used.');</SCRIPT>"
-check "a value that doesn't parse alerts and keeps the session's values" \
-    '[[ $reply == *"$alert"* && $(opens contents <<< "$reply") == *"&a=10&"* ]]'
+# A box left empty or holding no number, on a first run or after one
+display="DrawingForm.aspx?a=10&b=5&c=1&Kp=2&MAXGEN=0&NoChromIn=true&CTt=7&minKr=0.1&minTi=1&minTd=1&maxKr=20&maxTi=20&maxTd=20&inKr=2.5&inTi=10&inTd=5"
+refused() { [[ $1 == *"<SCRIPT>alert('A value is not a valid number; nothing is computed.');</SCRIPT>"* && $1 != *window.open* ]]; }
+check "a value that doesn't parse alerts and computes nothing" \
+    'refused "$(curl -s -H "Accept-Language: en-US" "$base/${display/a=10/a=}")" && refused "$(get "${display/a=10/a=abc}")" && refused "$(get "${display/inKr=2.5/inKr=}")"'
+
+check "a browser that names no language gets the pages and the English waiting page" \
+    '[[ $(get banner.aspx "") == *">RTGA - PID controller"* && $(post MainForm.aspx "$(get MainForm.aspx "")" "" ButtonCalculeaza=Compute | opens contents) == PleaseWait_en.htm ]]'
 
 # French browsers get the French waiting page; the boxes' values are URL-encoded.
 form=$(get MainForm.aspx fr-FR)
 reply=$(post MainForm.aspx "$form" fr-FR "TextBoxA=10&x" ButtonCalculeaza=Compute)
 check "French compute opens the French waiting page with encoded values" \
     '[[ $(opens contents <<< "$reply") == PleaseWait_fr.htm && $(opens main <<< "$reply") == "DrawingForm.aspx?a=10%26x&"* ]]'
+
+# Runs in one session, with long responses, free what each one used.
+mono=$(pgrep -f "socket=tcp:127.0.0.1:$((PORT + 1))")
+rss() { awk '/VmRSS/ { print $2 }' "/proc/$mono/status"; }
+for _ in $(seq 10); do get "${display/c=1/c=0.01}" > /dev/null; done
+before=$(rss)
+for _ in $(seq 20); do get "${display/c=1/c=0.01}" > /dev/null; done
+check "repeated runs don't grow the server's memory" '[ $(($(rss) - before)) -lt 60000 ]'
 
 [ "$passed" -eq 0 ] && cat "$log"
 echo "$passed passed, $failed failed"

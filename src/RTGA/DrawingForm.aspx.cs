@@ -108,13 +108,12 @@ namespace RTGA
 			for(int l=1;l<=5;l++)
 			{
 				string value="";
-				// When a tick step is under 1, the label is cut to three characters, so
-				// 1.2000000000000002 shows as 1.2. A shorter text such as "1" makes Substring
-				// throw, and the label stays empty.
+				// When a tick step is under 1, the label is rounded to one decimal, so
+				// 1.2000000000000002 shows as 1.2.
 				if((int)(maxt/5)<1)
 					try
 					{
-						value=Convert.ToString((l*(Convert.ToDouble(maxt/5)))).Substring(0,3);
+						value=Convert.ToString(Math.Round(l*(Convert.ToDouble(maxt/5)),1));
 					}
 					catch
 					{
@@ -170,12 +169,14 @@ namespace RTGA
 			// A draw request answers with a JPEG image instead of page markup.
 			Response.ContentType="image/JPEG";
 			bmp.Save(Response.OutputStream,ImageFormat.Jpeg);
+			foreach(IDisposable drawn in new IDisposable[]{redPen, blackPen, greenPen, redBrush, blackBrush, greenBrush, drawFont, titleFont, graph, bmp})
+				drawn.Dispose();
 
 		}
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			// Culture
-			if (!IsPostBack)
+			if (Request.UserLanguages != null)
 			{
 				string strUserLang = Request.UserLanguages[0]; 
 				CultureInfo ci = CultureInfo.CreateSpecificCulture(strUserLang);
@@ -187,8 +188,7 @@ namespace RTGA
 
 		 if(Request.QueryString["a"]!=null)
 			{
-			// If a value fails to parse, the reads below take whatever Session already holds from
-			// an earlier request.
+			// If a value fails to parse, the error is alerted and nothing is computed.
 			try
 			{
 				// XmlConvert parses with the invariant format, so the query string always uses '.'
@@ -205,10 +205,14 @@ namespace RTGA
 				Session["maxKr"]=XmlConvert.ToDouble(Request.QueryString["maxKr"]);
 				Session["maxTi"]=XmlConvert.ToDouble(Request.QueryString["maxTi"]);
 				Session["maxTd"]=XmlConvert.ToDouble(Request.QueryString["maxTd"]);
+				inKr[0,0]=XmlConvert.ToDouble(Request.QueryString["inKr"]);
+				inTi[0,0]=XmlConvert.ToDouble(Request.QueryString["inTi"]);
+				inTd[0,0]=XmlConvert.ToDouble(Request.QueryString["inTd"]);
 			}
 			catch
 			{
                Page.RegisterClientScriptBlock("key2","<SCRIPT>alert('"+strErrorQueryString+"');</SCRIPT>");
+				return;
 			}
 				// CTt and CSreg always add up to 14. For example, a slider value of 4 gives CSreg
 				// = 10.
@@ -227,9 +231,6 @@ namespace RTGA
 				maxKr[0,0]=(double)Session["maxKr"];
 				maxTi[0,0]=(double)Session["maxTi"];
 				maxTd[0,0]=(double)Session["maxTd"];
-				inKr[0,0]=XmlConvert.ToDouble(Request.QueryString["inKr"]);
-				inTi[0,0]=XmlConvert.ToDouble(Request.QueryString["inTi"]);
-				inTd[0,0]=XmlConvert.ToDouble(Request.QueryString["inTd"]);
                 
 
 				// The previous population is reused only when Session holds one and NoChromIn is

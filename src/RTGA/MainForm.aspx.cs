@@ -102,10 +102,10 @@ namespace RTGA
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			// Culture
-			if (!IsPostBack)
+			if (Request.UserLanguages != null)
 			{
-				// Culture is set only on the first request, and button postbacks skip it.
-				// ApplyLocaleStrings then uses whatever UI culture the thread has.
+				// Culture is set on every request, button postbacks included, unless the browser
+				// lists no language. ApplyLocaleStrings then uses the thread's UI culture.
 				string strUserLang = Request.UserLanguages[0]; 
 				CultureInfo ci = CultureInfo.CreateSpecificCulture(strUserLang);
 				Thread.CurrentThread.CurrentCulture = ci;
@@ -195,7 +195,7 @@ namespace RTGA
 		}
 		private void Button2_ServerClick(object sender, System.EventArgs e)
 		{
-			string culture = Request.UserLanguages[0]; 
+			string culture = Request.UserLanguages != null ? Request.UserLanguages[0] : "en"; 
 			// Substring(0, 2) needs a language tag of at least two characters. Any tag other than
 			// fr or ro gets the English waiting page.
 			culture = culture.Substring(0, 2);

@@ -24,10 +24,10 @@ namespace RTGA
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			// Culture
-			if (!IsPostBack)
+			if (Request.UserLanguages != null)
 			{
-				// Only the first request sets the culture, taken from the browser's first listed
-				// language. Postbacks skip this step.
+				// Each request sets the culture from the browser's first listed language; one that
+				// lists none keeps the server's.
 				string strUserLang = Request.UserLanguages[0]; 
 				CultureInfo ci = CultureInfo.CreateSpecificCulture(strUserLang);
 				Thread.CurrentThread.CurrentCulture = ci;

@@ -93,11 +93,12 @@ namespace RTGA {
             __MATLAB_arr__p__inTi = matlabMatrix.mxMatrix.getMxArray(inTi);
             __MATLAB_arr__p__inTd = matlabMatrix.mxMatrix.getMxArray(inTd);
             // The results come back through the ref pointers and the return value, so the pointers
-            // set before the call may be replaced.
+            // set before the call are replaced: the routine destroys the arrays that the ref pointers
+            // held, and the one made for tt is destroyed here.
+            matlabMatrix.mxMatrix.mxDestroyArray(__MATLAB_arr__p__tt);
             __MATLAB_arr__p__tt = mlfPid_opt2(ref  __MATLAB_arr__p__suprareglaj, ref  __MATLAB_arr__p__Kr, ref  __MATLAB_arr__p__Ti, ref  __MATLAB_arr__p__Td, ref  __MATLAB_arr__p__Chrom, ref  __MATLAB_arr__p__y, ref  __MATLAB_arr__p__t, ref  __MATLAB_arr__p__yKessler, ref  __MATLAB_arr__p__tKessler, __MATLAB_arr__p__a, __MATLAB_arr__p__b, __MATLAB_arr__p__c, __MATLAB_arr__p__Kp, __MATLAB_arr__p__MAXGEN, __MATLAB_arr__p__Chrom_in, __MATLAB_arr__p__CSreg, __MATLAB_arr__p__CTt, __MATLAB_arr__p__minKr, __MATLAB_arr__p__minTi, __MATLAB_arr__p__minTd, __MATLAB_arr__p__maxKr, __MATLAB_arr__p__maxTi, __MATLAB_arr__p__maxTd, __MATLAB_arr__p__inKr, __MATLAB_arr__p__inTi, __MATLAB_arr__p__inTd);
-            // Each result is copied into a new managed array with the same M-by-N shape. If the
-            // routine leaves a result empty, getDoubleMatrix returns null and getDoubleMatrixM
-            // then throws NullReferenceException.
+            // Each result is copied into a new managed array with the same M-by-N shape, and then
+            // every array is destroyed.
             tt = matlabMatrix.mxMatrix.getDoubleMatrixM(__MATLAB_arr__p__tt);
             suprareglaj = matlabMatrix.mxMatrix.getDoubleMatrixM(__MATLAB_arr__p__suprareglaj);
             Kr = matlabMatrix.mxMatrix.getDoubleMatrixM(__MATLAB_arr__p__Kr);
@@ -119,6 +120,9 @@ namespace RTGA {
             inKr = matlabMatrix.mxMatrix.getDoubleMatrixM(__MATLAB_arr__p__inKr);
             inTi = matlabMatrix.mxMatrix.getDoubleMatrixM(__MATLAB_arr__p__inTi);
             inTd = matlabMatrix.mxMatrix.getDoubleMatrixM(__MATLAB_arr__p__inTd);
+            foreach (nint pa in new nint[] { __MATLAB_arr__p__tt, __MATLAB_arr__p__suprareglaj, __MATLAB_arr__p__Kr, __MATLAB_arr__p__Ti, __MATLAB_arr__p__Td, __MATLAB_arr__p__Chrom, __MATLAB_arr__p__a, __MATLAB_arr__p__b, __MATLAB_arr__p__c, __MATLAB_arr__p__Kp, __MATLAB_arr__p__MAXGEN, __MATLAB_arr__p__Chrom_in, __MATLAB_arr__p__y, __MATLAB_arr__p__CSreg,
+                                             __MATLAB_arr__p__CTt, __MATLAB_arr__p__t, __MATLAB_arr__p__yKessler, __MATLAB_arr__p__tKessler, __MATLAB_arr__p__minKr, __MATLAB_arr__p__minTi, __MATLAB_arr__p__minTd, __MATLAB_arr__p__maxKr, __MATLAB_arr__p__maxTi, __MATLAB_arr__p__maxTd, __MATLAB_arr__p__inKr, __MATLAB_arr__p__inTi, __MATLAB_arr__p__inTd })
+                matlabMatrix.mxMatrix.mxDestroyArray(pa);
         }
     }
 }

@@ -183,7 +183,7 @@ void libPidOpt2Terminate(void)
 
 /* Compute (inKr, inTi and inTd all 0): a genetic search from Chrom_in when it has three columns,
    else from a random population. Display: the given gains are simulated and Chrom_in is handed
-   back. Every result is a new matrix; the ones passed in for the outputs are not written. */
+   back. Every result is a new matrix, and the array that each output held is destroyed. */
 mxArray *mlfPid_opt2(mxArray **suprareglaj, mxArray **Kr, mxArray **Ti, mxArray **Td, mxArray **Chrom,
                      mxArray **y, mxArray **t, mxArray **yKessler, mxArray **tKessler,
                      mxArray *a, mxArray *b, mxArray *c, mxArray *Kp, mxArray *MAXGEN, mxArray *Chrom_in,
@@ -197,6 +197,10 @@ mxArray *mlfPid_opt2(mxArray **suprareglaj, mxArray **Kr, mxArray **Ti, mxArray 
     double gains[3] = { scalar(inKr), scalar(inTi), scalar(inTd) };
     double kessler[3] = { p.a / (2 * p.Kp * p.c), p.a, p.b };
     Response rk, r;
+    mxArray **outputs[] = { suprareglaj, Kr, Ti, Td, Chrom, y, t, yKessler, tKessler };
+
+    for (int i = 0; i < 9; i++)
+        mxDestroyArray(*outputs[i]);
 
     simulate(&p, kessler[0], kessler[1], kessler[2], 0, &rk);
     if (gains[0] == 0 && gains[1] == 0 && gains[2] == 0) {

@@ -55,6 +55,7 @@ namespace matlabMatrix
         public extern static void mxSetN(IntPtr pa, int n);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static bool mxIsEmpty(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -68,10 +69,10 @@ namespace matlabMatrix
         public extern static void mxDestroyArray(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static void mxGetNChars(IntPtr pa, string buf, int nChars);
+        public extern static void mxGetNChars(IntPtr pa, System.Text.StringBuilder buf, int nChars);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static int mxGetString(IntPtr pa, string buf, int buflen);
+        public extern static int mxGetString(IntPtr pa, System.Text.StringBuilder buf, int buflen);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
         public extern static IntPtr mxCreateString(string str);
@@ -101,18 +102,22 @@ namespace matlabMatrix
         public extern static double mxGetNaN();
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static bool mxIsFinite(double x);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static bool mxIsInf(double x);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static bool mxIsNaN(double x);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static string mxGetClassName(IntPtr pa);
+        public extern static IntPtr mxGetClassName(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static bool mxIsClass(IntPtr pa, string name);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -128,73 +133,92 @@ namespace matlabMatrix
         public extern static  void  mxSetPi(IntPtr pa, IntPtr pi);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsComplex(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsDouble(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsSingle(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsLogical(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsInt8(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsUint8(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsInt16(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsUint16(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsInt32(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsUint32(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsInt64(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsUint64(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static  double[]  mxGetPi(IntPtr pa);
+        public extern static  IntPtr  mxGetPi(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
         public extern static  void  mxSetPr(IntPtr pa, IntPtr pr);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsNumeric(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsCell(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsChar(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsSparse(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsStruct(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsOpaque(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public extern static  bool  mxIsFunctionHandle(IntPtr pa);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
         public extern static  void mxSetName(IntPtr pa, string s);
 
         [DllImport("libmx.dll", CallingConvention = CallingConvention.Cdecl)]
-        public extern static string mxGetName(IntPtr pa);
+        public extern static IntPtr mxGetName(IntPtr pa);
 
         #endregion
 
@@ -235,13 +259,14 @@ namespace matlabMatrix
               }
         }
         /// <summary>
-        /// Same layout as getDoubleMatrix, but in a rectangular [M, N] array. Because
-        /// getDoubleMatrix returns null for an empty matrix, this throws NullReferenceException on
-        /// one.
+        /// Same layout as getDoubleMatrix, but in a rectangular [M, N] array. An empty matrix
+        /// yields an empty array of its shape.
         /// </summary>
         public static Double[,] getDoubleMatrixM(IntPtr pa)
         {
             Double[][] dblSystemArray = getDoubleMatrix(pa);
+            if (dblSystemArray == null)
+                return new Double[mxGetM(pa), mxGetN(pa)];
             int cols = dblSystemArray.Length;
             int rows = dblSystemArray[0].Length;
             Double[,] dblMArr = new Double[dblSystemArray.Length, dblSystemArray[0].Length];
@@ -319,14 +344,17 @@ namespace matlabMatrix
             // columns throws here. A 2-by-3 matrix needs 48 bytes.
             pValue_mx = Marshal.AllocHGlobal(dblArr.Length * Marshal.SizeOf(dblArr[0]));
             Marshal.Copy(dblArr, 0, pValue_mx, dblArr.Length);
+            IntPtr pOriginal_mx = mxGetPr(pa_mx);
             mxSetPr(pa_mx, pValue_mx);
 
             /* matlab gets upset with this method so we have to */
             /* insert in a copy before freeing the passed array */
             pa = mxDuplicateArray(pa_mx);
-            // After this, pa_mx still points at the freed block, so only the duplicate pa is
-            // returned and pa_mx must not be read again.
+            // Only the duplicate pa is returned: pa_mx gets back the block it was made with and
+            // is destroyed with it.
             Marshal.FreeHGlobal(pValue_mx);
+            mxSetPr(pa_mx, pOriginal_mx);
+            mxDestroyArray(pa_mx);
 
             return pa;
 

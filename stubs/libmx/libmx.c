@@ -36,4 +36,13 @@ mxArray *mxDuplicateArray(const mxArray *pa)
     return copy;
 }
 
+/* Frees the matrix and the block it holds; a null pointer is let be. */
+void mxDestroyArray(mxArray *pa)
+{
+    if (pa) {
+        free(pa->pr);
+        free(pa);
+    }
+}
+
 mxClassID mxGetClassID(const mxArray *pa) { return mxDOUBLE_CLASS; }

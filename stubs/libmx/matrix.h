@@ -15,6 +15,7 @@ int mxGetN(const mxArray *pa);
 double *mxGetPr(const mxArray *pa);
 void mxSetPr(mxArray *pa, double *pr);
 mxArray *mxDuplicateArray(const mxArray *pa);
+void mxDestroyArray(mxArray *pa);
 mxClassID mxGetClassID(const mxArray *pa);
 
 #endif
