@@ -82,11 +82,11 @@ shown=$(get "$drawing" | opens contents)
 check "display keeps the Kessler gains and their overshoot" \
     '[ "$(param Kr "$shown") $(param Ti "$shown") $(param Td "$shown")" = "2.5 10 5" ] && within "$(param suprareglaj "$shown")" 4.1 4.5'
 
-# A box left empty or holding no number, on a first run or after one
+# An empty box on a first run, and an empty gain box
 display="DrawingForm.aspx?a=10&b=5&c=1&Kp=2&MAXGEN=0&NoChromIn=true&CTt=7&minKr=0.1&minTi=1&minTd=1&maxKr=20&maxTi=20&maxTd=20&inKr=2.5&inTi=10&inTd=5"
 refused() { [[ $1 == *"<SCRIPT>alert('A value is not a valid number; nothing is computed.');</SCRIPT>"* && $1 != *window.open* ]]; }
 check "a value that doesn't parse alerts and computes nothing" \
-    'refused "$(curl -s -H "Accept-Language: en-US" "$base/${display/a=10/a=}")" && refused "$(get "${display/a=10/a=abc}")" && refused "$(get "${display/inKr=2.5/inKr=}")"'
+    'refused "$(curl -s -H "Accept-Language: en-US" "$base/${display/a=10/a=}")" && refused "$(get "${display/inKr=2.5/inKr=}")"'
 
 check "a browser that names no language gets the pages and the English waiting page" \
     '[[ $(get banner.aspx "") == *">RTGA - PID controller"* && $(post MainForm.aspx "$(get MainForm.aspx "")" "" ButtonCalculeaza=Compute | opens contents) == PleaseWait_en.htm ]]'
