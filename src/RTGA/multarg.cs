@@ -1,3 +1,4 @@
+using System;
 using matlabMatrix;
 using System.Runtime.InteropServices;
 
@@ -6,14 +7,14 @@ namespace RTGA {
     /// Wraps the compiled routine in libPidOpt2.dll. Constructing an instance initializes the
     /// library and cleanup terminates it, so csMultArg works only between those two calls.
     /// </summary>
-    public unsafe class multarg {
+    public class multarg {
         /// <summary>
         /// Arguments are matched by position, so this order must follow the native export exactly.
         /// The routine can write array pointers into the nine ref parameters, the return value is a
         /// tenth result, and the other seventeen are inputs.
         /// </summary>
         [DllImport("libPidOpt2.dll", EntryPoint="mlfPid_opt2")]
-        public static extern nint mlfPid_opt2([In,Out]ref nint suprareglaj, [In,Out]ref nint Kr, [In,Out]ref nint Ti, [In,Out]ref nint Td, [In,Out]ref nint Chrom, [In,Out]ref nint y, [In,Out]ref nint t, [In,Out]ref nint yKessler, [In,Out]ref nint tKessler, nint a, nint b, nint c, nint Kp, nint MAXGEN, nint Chrom_in, nint CSreg, nint CTt, nint minKr, nint minTi, nint minTd, nint maxKr, nint maxTi, nint maxTd, nint inKr, nint inTi, nint inTd);
+        public static extern IntPtr mlfPid_opt2([In,Out]ref IntPtr suprareglaj, [In,Out]ref IntPtr Kr, [In,Out]ref IntPtr Ti, [In,Out]ref IntPtr Td, [In,Out]ref IntPtr Chrom, [In,Out]ref IntPtr y, [In,Out]ref IntPtr t, [In,Out]ref IntPtr yKessler, [In,Out]ref IntPtr tKessler, IntPtr a, IntPtr b, IntPtr c, IntPtr Kp, IntPtr MAXGEN, IntPtr Chrom_in, IntPtr CSreg, IntPtr CTt, IntPtr minKr, IntPtr minTi, IntPtr minTd, IntPtr maxKr, IntPtr maxTi, IntPtr maxTd, IntPtr inKr, IntPtr inTi, IntPtr inTd);
 
         [DllImport("libPidOpt2.dll", EntryPoint="libPidOpt2Initialize")]
         public static extern void libPidOpt2Initialize();
@@ -38,33 +39,33 @@ namespace RTGA {
         /// </summary>
         public void csMultArg([In,Out]ref double[,] tt, [In,Out]ref double[,] suprareglaj, [In,Out]ref double[,] Kr, [In,Out]ref double[,] Ti, [In,Out]ref double[,] Td, [In,Out]ref double[,] Chrom, [In,Out]ref double[,] y, [In,Out]ref double[,] t, [In,Out]ref double[,] yKessler, [In,Out]ref double[,] tKessler, double[,] a, double[,] b, double[,] c, double[,] Kp, double[,] MAXGEN, double[,] Chrom_in, double[,] CSreg, double[,] CTt, double[,] minKr, double[,] minTi, double[,] minTd, double[,] maxKr, double[,] maxTi, double[,] maxTd, double[,] inKr, double[,] inTi, double[,] inTd)
         {
-            nint __MATLAB_arr__p__tt = new System.IntPtr();
-            nint __MATLAB_arr__p__suprareglaj = new System.IntPtr();
-            nint __MATLAB_arr__p__Kr = new System.IntPtr();
-            nint __MATLAB_arr__p__Ti = new System.IntPtr();
-            nint __MATLAB_arr__p__Td = new System.IntPtr();
-            nint __MATLAB_arr__p__Chrom = new System.IntPtr();
-            nint __MATLAB_arr__p__a = new System.IntPtr();
-            nint __MATLAB_arr__p__b = new System.IntPtr();
-            nint __MATLAB_arr__p__c = new System.IntPtr();
-            nint __MATLAB_arr__p__Kp = new System.IntPtr();
-            nint __MATLAB_arr__p__MAXGEN = new System.IntPtr();
-            nint __MATLAB_arr__p__Chrom_in = new System.IntPtr();
-            nint __MATLAB_arr__p__y = new System.IntPtr();
-            nint __MATLAB_arr__p__CSreg = new System.IntPtr();
-            nint __MATLAB_arr__p__CTt = new System.IntPtr();
-            nint __MATLAB_arr__p__t = new System.IntPtr();
-            nint __MATLAB_arr__p__yKessler = new System.IntPtr();
-            nint __MATLAB_arr__p__tKessler = new System.IntPtr();
-            nint __MATLAB_arr__p__minKr = new System.IntPtr();
-            nint __MATLAB_arr__p__minTi = new System.IntPtr();
-            nint __MATLAB_arr__p__minTd = new System.IntPtr();
-            nint __MATLAB_arr__p__maxKr = new System.IntPtr();
-            nint __MATLAB_arr__p__maxTi = new System.IntPtr();
-            nint __MATLAB_arr__p__maxTd = new System.IntPtr();
-            nint __MATLAB_arr__p__inKr = new System.IntPtr();
-            nint __MATLAB_arr__p__inTi = new System.IntPtr();
-            nint __MATLAB_arr__p__inTd = new System.IntPtr();
+            IntPtr __MATLAB_arr__p__tt;
+            IntPtr __MATLAB_arr__p__suprareglaj;
+            IntPtr __MATLAB_arr__p__Kr;
+            IntPtr __MATLAB_arr__p__Ti;
+            IntPtr __MATLAB_arr__p__Td;
+            IntPtr __MATLAB_arr__p__Chrom;
+            IntPtr __MATLAB_arr__p__a;
+            IntPtr __MATLAB_arr__p__b;
+            IntPtr __MATLAB_arr__p__c;
+            IntPtr __MATLAB_arr__p__Kp;
+            IntPtr __MATLAB_arr__p__MAXGEN;
+            IntPtr __MATLAB_arr__p__Chrom_in;
+            IntPtr __MATLAB_arr__p__y;
+            IntPtr __MATLAB_arr__p__CSreg;
+            IntPtr __MATLAB_arr__p__CTt;
+            IntPtr __MATLAB_arr__p__t;
+            IntPtr __MATLAB_arr__p__yKessler;
+            IntPtr __MATLAB_arr__p__tKessler;
+            IntPtr __MATLAB_arr__p__minKr;
+            IntPtr __MATLAB_arr__p__minTi;
+            IntPtr __MATLAB_arr__p__minTd;
+            IntPtr __MATLAB_arr__p__maxKr;
+            IntPtr __MATLAB_arr__p__maxTi;
+            IntPtr __MATLAB_arr__p__maxTd;
+            IntPtr __MATLAB_arr__p__inKr;
+            IntPtr __MATLAB_arr__p__inTi;
+            IntPtr __MATLAB_arr__p__inTd;
             __MATLAB_arr__p__tt = matlabMatrix.mxMatrix.getMxArray(tt);
             __MATLAB_arr__p__suprareglaj = matlabMatrix.mxMatrix.getMxArray(suprareglaj);
             __MATLAB_arr__p__Kr = matlabMatrix.mxMatrix.getMxArray(Kr);
@@ -120,7 +121,7 @@ namespace RTGA {
             inKr = matlabMatrix.mxMatrix.getDoubleMatrixM(__MATLAB_arr__p__inKr);
             inTi = matlabMatrix.mxMatrix.getDoubleMatrixM(__MATLAB_arr__p__inTi);
             inTd = matlabMatrix.mxMatrix.getDoubleMatrixM(__MATLAB_arr__p__inTd);
-            foreach (nint pa in new nint[] { __MATLAB_arr__p__tt, __MATLAB_arr__p__suprareglaj, __MATLAB_arr__p__Kr, __MATLAB_arr__p__Ti, __MATLAB_arr__p__Td, __MATLAB_arr__p__Chrom, __MATLAB_arr__p__a, __MATLAB_arr__p__b, __MATLAB_arr__p__c, __MATLAB_arr__p__Kp, __MATLAB_arr__p__MAXGEN, __MATLAB_arr__p__Chrom_in, __MATLAB_arr__p__y, __MATLAB_arr__p__CSreg,
+            foreach (IntPtr pa in new IntPtr[] { __MATLAB_arr__p__tt, __MATLAB_arr__p__suprareglaj, __MATLAB_arr__p__Kr, __MATLAB_arr__p__Ti, __MATLAB_arr__p__Td, __MATLAB_arr__p__Chrom, __MATLAB_arr__p__a, __MATLAB_arr__p__b, __MATLAB_arr__p__c, __MATLAB_arr__p__Kp, __MATLAB_arr__p__MAXGEN, __MATLAB_arr__p__Chrom_in, __MATLAB_arr__p__y, __MATLAB_arr__p__CSreg,
                                              __MATLAB_arr__p__CTt, __MATLAB_arr__p__t, __MATLAB_arr__p__yKessler, __MATLAB_arr__p__tKessler, __MATLAB_arr__p__minKr, __MATLAB_arr__p__minTi, __MATLAB_arr__p__minTd, __MATLAB_arr__p__maxKr, __MATLAB_arr__p__maxTi, __MATLAB_arr__p__maxTd, __MATLAB_arr__p__inKr, __MATLAB_arr__p__inTi, __MATLAB_arr__p__inTd })
                 matlabMatrix.mxMatrix.mxDestroyArray(pa);
         }
