@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using matlabMatrix;
 
 namespace matlabMatrix
 {
@@ -224,14 +223,14 @@ namespace matlabMatrix
 
         #region helper functions
         /// <summary>
-        /// Returns a jagged array of M rows, each N long, copied from the matrix's real data. Here
-        /// cols holds the row count M and rows the column count N. An empty matrix yields null.
+        /// Returns a jagged array of M rows, each N long, copied from the matrix's real data. An
+        /// empty matrix yields null.
         /// </summary>
         public static Double [][] getDoubleMatrix(IntPtr pa)
         {
             int cols, rows, i;
-            cols = mxGetM(pa);
-            rows = mxGetN(pa);
+            rows = mxGetM(pa);
+            cols = mxGetN(pa);
             
 
               if ((cols == 0) || (rows == 0))
@@ -240,7 +239,7 @@ namespace matlabMatrix
               }
               else
               {
-                  Double[][] dblSystemArray = new Double[cols][];
+                  Double[][] dblSystemArray = new Double[rows][];
                   Double[] dblArr = new Double[cols * rows];
                   IntPtr pValue_mx;
                   pValue_mx = mxGetPr(pa);
@@ -249,11 +248,11 @@ namespace matlabMatrix
                   // matrix stored as 1,4,2,5,3,6 becomes the rows {1,2,3} and {4,5,6}.
                   Marshal.Copy(pValue_mx, dblArr, 0, rows*cols);
 
-                 for (i = 0; i < cols; i++)
+                 for (i = 0; i < rows; i++)
                   {
-                      dblSystemArray[i] = new Double[rows];
-                      for (int j = 0; j < rows; j++)
-                          dblSystemArray[i][j] = dblArr[j * cols + i];
+                      dblSystemArray[i] = new Double[cols];
+                      for (int j = 0; j < cols; j++)
+                          dblSystemArray[i][j] = dblArr[j * rows + i];
                   }
                   return dblSystemArray;
               }
@@ -267,12 +266,12 @@ namespace matlabMatrix
             Double[][] dblSystemArray = getDoubleMatrix(pa);
             if (dblSystemArray == null)
                 return new Double[mxGetM(pa), mxGetN(pa)];
-            int cols = dblSystemArray.Length;
-            int rows = dblSystemArray[0].Length;
+            int rows = dblSystemArray.Length;
+            int cols = dblSystemArray[0].Length;
             Double[,] dblMArr = new Double[dblSystemArray.Length, dblSystemArray[0].Length];
-            for (int i = 0; i < cols; i++)
+            for (int i = 0; i < rows; i++)
             {
-                for (int j = 0; j < rows; j++)
+                for (int j = 0; j < cols; j++)
                     dblMArr[i, j] = dblSystemArray[i][j];
             }
             return dblMArr;
@@ -287,8 +286,8 @@ namespace matlabMatrix
             int cols, rows;
             if ( mxGetClassID(pa) != mxClassID.mxCHAR_CLASS )
                 return null;
-            cols = mxGetM(pa);
-            rows = mxGetN(pa);
+            rows = mxGetM(pa);
+            cols = mxGetN(pa);
             if ((cols == 0) || (rows == 0))
             {
               return null;
@@ -319,11 +318,11 @@ namespace matlabMatrix
 
             int cols, rows;
 
-            cols = dblSystemArray.Length;
-            rows = dblSystemArray[0].Length;
+            rows = dblSystemArray.Length;
+            cols = dblSystemArray[0].Length;
             try
             {
-                pa_mx = mxCreateDoubleMatrix(cols, rows, mxComplexity.mxREAL);
+                pa_mx = mxCreateDoubleMatrix(rows, cols, mxComplexity.mxREAL);
             }
             catch
             {
@@ -334,10 +333,10 @@ namespace matlabMatrix
 
             
             dblArr = new Double[cols * rows];
-            for (int i = 0; i < cols; i++)
+            for (int i = 0; i < rows; i++)
             {
-                for (int j = 0; j < rows; j++)
-                    dblArr[j * cols + i] = dblSystemArray[i][j];
+                for (int j = 0; j < cols; j++)
+                    dblArr[j * rows + i] = dblSystemArray[i][j];
             }
 
             // The size of a double, eight bytes, is read from dblArr[0], so a matrix with zero
@@ -361,9 +360,8 @@ namespace matlabMatrix
         }
 
         /// <summary>
-        /// Here cols is the column count N and rows the row count M, the reverse of
-        /// getDoubleMatrix. Each C# row becomes one jagged row, so an array that is empty in either
-        /// dimension throws in the jagged overload.
+        /// Each C# row becomes one jagged row, so an array that is empty in either dimension throws
+        /// in the jagged overload.
         /// </summary>
         public static IntPtr getMxArray(Double[,] dblSystemArray)
         {
