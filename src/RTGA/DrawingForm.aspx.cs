@@ -22,10 +22,10 @@ namespace RTGA
 	{
 
 		// parameters
-		double[,] a=new double[1,1];
 		/// <summary>
 		/// Every parameter is a 1x1 matrix because csMultArg takes double[,] arguments.
 		/// </summary>
+		double[,] a=new double[1,1];
 		double[,] b=new double[1,1];
 		double[,] c=new double[1,1];
 		double[,] Kp=new double[1,1];
@@ -113,19 +113,19 @@ namespace RTGA
 				if((int)(maxt/5)<1)
 					try
 					{
-						value=Convert.ToString(Math.Round(l*(Convert.ToDouble(maxt/5)),1));
+						value=Convert.ToString(Math.Round(l*(maxt/5),1));
 					}
 					catch
 					{
-						Page.RegisterClientScriptBlock("key1","<SCRIPT>alert('"+(Convert.ToString((l*(Convert.ToDouble(maxt/5)))))+"');</SCRIPT>");
+						Page.RegisterClientScriptBlock("key1","<SCRIPT>alert('"+Convert.ToString(l*(maxt/5))+"');</SCRIPT>");
 					}
 				else
 					value=Convert.ToString(l*(int)(maxt/5));
 				// Time t maps to x = 30 + 420*t/maxt, so tick l lands at 30 + 84*l. Tick 5 sits at
 				// 450, the right edge of the plot.
-				graph.DrawString(value, drawFont, blackBrush, (float)((420/maxt)*l*maxt/5+25), (float)455);
+				graph.DrawString(value, drawFont, blackBrush, (float)((plotWidth/maxt)*l*maxt/5+25), 455);
 
-				graph.DrawLine(blackPen, (float)((420/maxt)*l*maxt/5+30), (float)450, (float)((420/maxt)*l*maxt/5+30), (float)445);
+				graph.DrawLine(blackPen, (float)((plotWidth/maxt)*l*maxt/5+30), 450, (float)((plotWidth/maxt)*l*maxt/5+30), 445);
 			}
 
 			// The loop bound comes from y but indexes t, so t and y must have the same length. A
@@ -133,12 +133,12 @@ namespace RTGA
 			for(int i=0;i<y.Length-1;i++)
 			{
 				if(t[i+1,0]<maxt)	
-				graph.DrawLine(redPen, (float)(30+420*t[i,0]/maxt), (float)(450-(y[i,0]*200)), (float)(30+420*t[i+1,0]/maxt), (float)(450-(y[i+1,0]*200)));
+				graph.DrawLine(redPen, (float)(30+plotWidth*t[i,0]/maxt), (float)(450-(y[i,0]*200)), (float)(30+plotWidth*t[i+1,0]/maxt), (float)(450-(y[i+1,0]*200)));
 			}
 			for(int i=0;i<yKessler.Length-1;i++)
 			{
 				if(tKessler[i+1,0]<maxt)
-				graph.DrawLine(greenPen, (float)(30+420*tKessler[i,0]/maxt), (float)(450-(yKessler[i,0]*200)), (float)(30+420*tKessler[i+1,0]/maxt), (float)(450-(yKessler[i+1,0]*200)));
+				graph.DrawLine(greenPen, (float)(30+plotWidth*tKessler[i,0]/maxt), (float)(450-(yKessler[i,0]*200)), (float)(30+plotWidth*tKessler[i+1,0]/maxt), (float)(450-(yKessler[i+1,0]*200)));
 			}
 
 			//y
@@ -236,7 +236,7 @@ namespace RTGA
 				// The previous population is reused only when Session holds one and NoChromIn is
 				// exactly "false". Otherwise a 1x1 matrix holding 9 is passed.
 				if((Session["Chrom"]!=null)&(Request.QueryString["NoChromIn"] == "false"))
-                    Chrom_in = ((double[,])(Session["Chrom"]));
+                    Chrom_in = (double[,])Session["Chrom"];
 				else
 					Chrom_in[0,0]=9;
 				multarg m=new multarg();
