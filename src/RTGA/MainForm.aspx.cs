@@ -93,7 +93,7 @@ namespace RTGA
 		private void InitializeComponent()
 		{    
 			this.ButtonDisplay.Click += new System.EventHandler(this.ButtonAfiseaza_Click);
-			this.ButtonCalculeaza.ServerClick += new System.EventHandler(this.Button2_ServerClick);
+			this.ButtonCalculeaza.ServerClick += new System.EventHandler(this.ButtonCalculeaza_ServerClick);
 			this.Load += new System.EventHandler(this.Page_Load);		
 			this.PreRender += new System.EventHandler(this.Page_PreRender);
 		}
@@ -193,7 +193,7 @@ namespace RTGA
 			}
 
 		}
-		private void Button2_ServerClick(object sender, System.EventArgs e)
+		private void ButtonCalculeaza_ServerClick(object sender, System.EventArgs e)
 		{
 			string culture = Request.UserLanguages != null ? Request.UserLanguages[0] : "en"; 
 			// Substring(0, 2) needs a language tag of at least two characters. Any tag other than
