@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-
 namespace matlabMatrix
 {
     /// <summary>
@@ -360,8 +359,8 @@ namespace matlabMatrix
         }
 
         /// <summary>
-        /// Each C# row becomes one jagged row, so an array that is empty in either dimension throws
-        /// in the jagged overload.
+        /// Each C# row becomes one jagged row, so an array that is empty in either
+        /// dimension throws in the jagged overload.
         /// </summary>
         public static IntPtr getMxArray(Double[,] dblSystemArray)
         {
